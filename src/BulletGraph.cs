@@ -26,6 +26,10 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 "TargetPointer", typeof(ILinearPointer), typeof(BulletGraph),
                 new PropertyMetadata(null, OnTargetPointerChanged));
 
+            TargetProperty = DependencyProperty.Register(
+                "Target", typeof(double), typeof(BulletGraph),
+                new PropertyMetadata(0.0));
+
             DefaultStyleKeyProperty.OverrideMetadata(
                 typeof(BulletGraph),
                 new FrameworkPropertyMetadata(typeof(BulletGraph)));
@@ -105,6 +109,13 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 ((FrameworkElement)newValue).SizeChanged += new SizeChangedEventHandler(FrameworkElement_SizeChanged);
             }
             UpdateVisual();
+        }
+
+        public static readonly DependencyProperty TargetProperty;
+        public double Target
+        {
+            get { return (double)GetValue(TargetProperty); }
+            set { SetValue(TargetProperty, value); }
         }
 
         public override void OnApplyTemplate()

@@ -127,7 +127,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (MappingMode == MappingMode.RelativeToScale)
+                if (MappingMode == AnnotationMappingMode.RelativeToScale)
                 {
                     return Offset;
                 }

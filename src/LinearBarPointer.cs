@@ -54,7 +54,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (MappingMode == MappingMode.RelativeToScale)
+                if (MappingMode == PointerMappingMode.RelativeToScale)
                 {
                     return Size;
                 }

@@ -141,7 +141,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (MappingMode == MappingMode.Absolute)
+                if (MappingMode == PointerMappingMode.Absolute)
                 {
                     return Size;
                 }

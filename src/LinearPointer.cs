@@ -153,7 +153,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (MappingMode == MappingMode.RelativeToScale)
+                if (MappingMode == PointerMappingMode.RelativeToScale)
                 {
                     return Offset;
                 }

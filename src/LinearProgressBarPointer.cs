@@ -86,7 +86,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (MappingMode == GaugeMappingMode.Actual)
+                if (MappingMode == PointerMappingMode.Absolute)
                 {
                     return Size;
                 }

@@ -248,7 +248,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (MappingMode == GaugeMappingMode.Actual)
+                if (MappingMode == RangeMappingMode.Absolute)
                 {
                     return Spacing;
                 }
@@ -299,7 +299,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 return;
             }
 
-            bool render = colorStops.Transition == ColorStopTransition.Step && colorStops.Count > 1;
+            bool render = colorStops.Transition == ColorStopTransition.Gradient && colorStops.Count > 1;
 
             ColorStop[] sortedStops;
             int count;
@@ -349,7 +349,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
                     color = new SolidColorBrush(colorStops.GetColor(stop.Offset));
 
-                    if (colorStops.MappingMode == GaugeMappingMode.Actual)
+                    if (colorStops.MappingMode == ColorStopMappingMode.Absolute)
                     {
                         minimumRangeValue = (index == 0) ? actualMinimum : Math.Min(actualMaximum, Math.Max(actualMinimum, stop.Offset));
                         maximumRangeValue = (index == count - 1) ? actualMaximum : Math.Min(actualMaximum, Math.Max(actualMinimum, sortedStops[index + 1].Offset));
@@ -424,7 +424,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                         LinearGradientBrush gradientBrush = new LinearGradientBrush();
                         gradientBrush.StartPoint = new Point(reversed && horizontal ? 1 : 0, reversed || horizontal ? 0 : 1);
                         gradientBrush.EndPoint = new Point(!reversed && horizontal ? 1 : 0, !reversed || horizontal ? 0 : 1);
-                        gradientBrush.GradientStops = colorStops.MappingMode == GaugeMappingMode.Actual ? colorStops.ToGradientStopCollection(actualMinimum, actualMaximum) : colorStops.ToGradientStopCollection();
+                        gradientBrush.GradientStops = colorStops.MappingMode == ColorStopMappingMode.Absolute ? colorStops.ToGradientStopCollection(actualMinimum, actualMaximum) : colorStops.ToGradientStopCollection();
                         color = gradientBrush;
                     }
 
@@ -448,7 +448,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
         private double GetActualHeight(double value)
         {
-            if (MappingMode == GaugeMappingMode.Actual)
+            if (MappingMode == RangeMappingMode.Absolute)
             {
                 return value;
             }

@@ -129,7 +129,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             Size scaleSize = Size;
 
             // Mapping mode checking
-            if (MappingMode == GaugeMappingMode.Actual)
+            if (MappingMode == ScaleMappingMode.Absolute)
             {
                 return new Size(scaleSize.Width, scaleSize.Height);
             }

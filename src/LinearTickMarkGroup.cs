@@ -108,7 +108,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (this.MappingMode == PointerLengthMappingMode.Absolute)
+                if (this.MappingMode == TickMarkMappingMode.Absolute)
                 {
                     return this.Spacing;
                 }
@@ -379,7 +379,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
         private double GetActualValue(double value)
         {
-            if (MappingMode == PointerLengthMappingMode.Absolute)
+            if (MappingMode == TickMarkMappingMode.Absolute)
             {
                 return value;
             }

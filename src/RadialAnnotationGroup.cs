@@ -94,7 +94,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (MappingMode == PointerLengthMappingMode.Absolute)
+                if (MappingMode == AnnotationMappingMode.Absolute)
                 {
                     return Offset;
                 }

@@ -93,7 +93,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (MappingMode == PointerLengthMappingMode.Absolute)
+                if (MappingMode == PointerMappingMode.Absolute)
                 {
                     return Offset;
                 }

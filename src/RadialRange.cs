@@ -521,7 +521,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
 		private double GetActualValue(double value)
 		{
-			if (this.MappingMode == RadialRangeMappingMode.Pixels)
+			if (this.MappingMode == RangeMappingMode.Absolute)
 			{
 				return value;
 			}

@@ -143,7 +143,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 				throw new ArgumentNullException("relativeTo");
 			}
 
-			if (this.MappingMode == MappingMode.Absolute)
+			if (this.MappingMode == ScaleMappingMode.Absolute)
 			{
 				return this.Radius;
 			}

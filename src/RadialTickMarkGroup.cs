@@ -146,7 +146,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 if (stops != null && stops.Transition == ColorStopTransition.Solid && spacing != 0d)
                 {
                     Color mina, maxa;
-                    if (stops.MappingMode == ColorStopMappingMode.Value)
+                    if (stops.MappingMode == ColorStopMappingMode.Absolute)
                     {
                         mina = stops.GetColor(value - maxOffset * offsetDirection);
                         maxa = stops.GetColor(value + maxOffset * offsetDirection);
@@ -304,7 +304,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             var stops = ColorStops;
             if (stops != null && stops.Count > 0)
             {
-                var c = stops.GetColor(stops.MappingMode == ColorStopMappingMode.Value ? value : Scale.GetValueRatio(value));
+                var c = stops.GetColor(stops.MappingMode == ColorStopMappingMode.Absolute ? value : Scale.GetValueRatio(value));
                 c.A = (byte)(c.A * 0.66);//Opacity
                 return new SolidColorBrush(c);
             }
@@ -315,7 +315,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             var stops = ColorStops;
             if (stops == null || stops.Count == 0) return this.Foreground;
-            else return new SolidColorBrush(stops.GetColor(stops.MappingMode == ColorStopMappingMode.Value ? 
+            else return new SolidColorBrush(stops.GetColor(stops.MappingMode == ColorStopMappingMode.Absolute ? 
                 value : Scale.GetValueRatio(value)));
         }
 
