@@ -212,15 +212,16 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
         /// <summary>
         /// Sets the <see cref="ActualMinimum"/> and <see cref="ActualMaximum"/> to the
-        /// <see cref="Minimum"/> and <see cref="Maximum"/> moved outward to the nearest multiples of
-        /// the default step size, and gives the gauge a default list of color stops while it has none.
+        /// <see cref="Minimum"/> and <see cref="Maximum"/>, on a linear scale moved outward to the nearest
+        /// multiples of the default step size, and gives the gauge a default list of color stops while it has none.
         /// </summary>
         protected void RebuildActualsAndColorStops()
         {
             double minimum = Minimum;
             double maximum = Maximum;
             double stepSize = GetDefaultStepSize(minimum, maximum);
-            if (stepSize != 0)
+            Scale scale = (Scale)(this as LinearGaugeBase)?.Scale ?? (this as RadialGaugeBase)?.Scale;
+            if (stepSize != 0 && scale?.IsLogarithmic != true)
             {
                 minimum = Scale.GetStepValue(Math.Floor(Math.Round(minimum / stepSize, 9)), stepSize);
                 maximum = Scale.GetStepValue(Math.Ceiling(Math.Round(maximum / stepSize, 9)), stepSize);

@@ -274,11 +274,11 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                     alignment = horizontal ? pivot.Y : pivot.X;
                     break;
                 case AnnotationOrientation.NormalToScale:
-                    alignment = horizontal ? pivot.X : pivot.Y;
+                    alignment = pivot.X;
                     angularTransform.Angle = horizontal ? -90 : 0;
                     break;
                 case AnnotationOrientation.TangentToScale:
-                    alignment = horizontal ? pivot.Y : pivot.X;
+                    alignment = pivot.Y;
                     angularTransform.Angle = horizontal ? 0 : -90;
                     break;
             }

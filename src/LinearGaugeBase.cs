@@ -45,8 +45,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             // Update the scale's data.
             if (newValue != null)
             {
-                newValue.Minimum = Minimum;
-                newValue.Maximum = Maximum;
+                newValue.CreateBinding(LinearScale.MinimumProperty, this, "ActualMinimum", BindingMode.OneWay);
+                newValue.CreateBinding(LinearScale.MaximumProperty, this, "ActualMaximum", BindingMode.OneWay);
             }
         }
 

@@ -195,13 +195,13 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
                 if (horizontal)
                 {
-                    rectangle.Width = Math.Round(thicknessShift.X * (factor + 1)) - Math.Round(thicknessShiftXByFactor) - paddingSize;
+                    rectangle.Width = Math.Abs(Math.Round(thicknessShift.X * (factor + 1)) - Math.Round(thicknessShiftXByFactor)) - paddingSize;
                     rectangle.Height = relativeSize.Height;
                 }
                 else
                 {
                     rectangle.Width = relativeSize.Width;
-                    rectangle.Height = Math.Round(thicknessShift.Y * (factor + 1)) - Math.Round(thicknessShiftYByFactor) - paddingSize;
+                    rectangle.Height = Math.Abs(Math.Round(thicknessShift.Y * (factor + 1)) - Math.Round(thicknessShiftYByFactor)) - paddingSize;
                 }
 
                 Point pivot = rectangle.GetPivot();

@@ -368,11 +368,11 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
                 if (spacing > 0 && index > 0)
                 {
-                    minimumRangeValue += scaleRange * (spacing / scaleLength) * (reversed ? -1 : 1);
+                    minimumRangeValue += scaleRange * (spacing / scaleLength);
                 }
                 if (spacing > 0 && index < count - 1)
                 {
-                    maximumRangeValue += scaleRange * (spacing / scaleLength) * (!reversed ? -1 : 1);
+                    maximumRangeValue -= scaleRange * (spacing / scaleLength);
                 }
 
                 Point p1 = scale.GetPoint(this, minimumRangeValue);

@@ -42,8 +42,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             if (newValue != null)
             {
-                newValue.Minimum = base.Minimum;
-                newValue.Maximum = base.Maximum;
+                newValue.CreateBinding(ComponentArt.Win.DataVisualization.Gauges.Scale.MinimumProperty, this, "ActualMinimum", BindingMode.OneWay);
+                newValue.CreateBinding(ComponentArt.Win.DataVisualization.Gauges.Scale.MaximumProperty, this, "ActualMaximum", BindingMode.OneWay);
             }
         }
 

@@ -591,9 +591,9 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 			double originY = origin.Y;
 
 			// Set up angle parameters.
-			double ratio = (minimum - scale.Minimum) / (maximum - scale.Minimum);
-			double endRatio = (maximum - scale.Minimum) / (maximum - scale.Minimum);
-			double positionAngle = RadialExtensions.ToRadians(scale.GetAngle(scale.Minimum)) + (ratio * RadialExtensions.ToRadians(scale.RotationAngle, true));
+			double ratio = scale.GetValueRatio(minimum);
+			double endRatio = scale.GetValueRatio(maximum);
+			double positionAngle = RadialExtensions.ToRadians(scale.GetAngle(minimum));
 			double sweepSizeRadians = RadialExtensions.ToRadians(scale.RotationAngle, true) * (endRatio - ratio);
 
 			// Set up colors.
