@@ -598,7 +598,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
 			// Set up colors.
 			Color[] colors = colorStops.MappingMode == ColorStopMappingMode.Absolute
-				? colorStops.GetColorRange(scale.Minimum, scale.Maximum, (width + height) * 2, ColorStopTransition.Gradient)
+				? colorStops.GetColorRange(minimum, maximum, (width + height) * 2, ColorStopTransition.Gradient)
 				: colorStops.GetColorRange((width + height) * 2, ColorStopTransition.Gradient);
 			int colorsMax = colors.Length - 1;
 
