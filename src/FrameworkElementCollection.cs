@@ -10,5 +10,15 @@ namespace ComponentArt.Win.DataVisualization.Gauges
     /// <typeparam name="T">The type of the parts in the collection.</typeparam>
     public class FrameworkElementCollection<T> : ObservableCollection<T> where T : FrameworkElement
     {
+        /// <summary>
+        /// Removes the parts one at a time, so that the gauge is told of each part that leaves it.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            while (Count > 0)
+            {
+                RemoveAt(Count - 1);
+            }
+        }
     }
 }

@@ -127,7 +127,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (MappingMode == AnnotationMappingMode.RelativeToScale)
+                if (MappingMode == AnnotationMappingMode.Absolute)
                 {
                     return Offset;
                 }

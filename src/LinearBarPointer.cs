@@ -54,7 +54,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             get
             {
-                if (MappingMode == PointerMappingMode.RelativeToScale)
+                if (MappingMode == PointerMappingMode.Absolute)
                 {
                     return Size;
                 }

@@ -384,6 +384,11 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             if (oldValue != null)
             {
                 oldValue.CollectionChanged -= new NotifyCollectionChangedEventHandler(OnPointersChanged);
+
+                foreach (LinearPointer pointer in oldValue)
+                {
+                    pointer.SizeChanged -= new SizeChangedEventHandler(FrameworkElement_SizeChanged);
+                }
             }
 
             if (newValue != null)

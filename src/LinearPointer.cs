@@ -147,13 +147,13 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
         /// <summary>
         /// Gets the distance from the scale axis to the pointer, independent of <see cref="MappingMode"/>.
-        /// Returns <see cref="Offset"/> if the mapping mode is relative to the scale.
+        /// Returns <see cref="Offset"/> if the mapping mode is absolute.
         /// </summary>
         public double ActualOffset
         {
             get
             {
-                if (MappingMode == PointerMappingMode.RelativeToScale)
+                if (MappingMode == PointerMappingMode.Absolute)
                 {
                     return Offset;
                 }

@@ -155,7 +155,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             double start = RadialExtensions.ToRadians(s.GetAngle(s.Minimum));
             double angle = RadialExtensions.ToRadians(s.GetAngle(value));
             bool isLargeArc = Math.Abs(angle - start) > Math.PI;
-            double outer = Math.Max(0, s.GetActualRadius(this) + ActualOffset);
+            double outer = Math.Max(0, s.GetActualRadius(this) + ActualOffset + ActualSize * (Alignment == RadialPointerAlignment.Outside ? 1 : Alignment == RadialPointerAlignment.Center ? 0.5 : 0));
             double inner = Math.Max(0, outer - ActualSize);
             SweepDirection outerSweepDirection = s.SweepDirection;
             SweepDirection innerSweepDirection = outerSweepDirection == SweepDirection.Clockwise ? SweepDirection.Counterclockwise : SweepDirection.Clockwise;

@@ -284,6 +284,10 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             if (oldValue != null)
             {
                 oldValue.CollectionChanged -= OnPointersChanged;
+                foreach (RadialPointer pointer in oldValue)
+                {
+                    pointer.SizeChanged -= FrameworkElement_SizeChanged;
+                }
             }
             if (newValue != null)
             {

@@ -425,10 +425,10 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
 					if (isContinuousGradient)
 					{
-						rangeTopLeft.X = Math.Min(rangeTopLeft.X, outerPoint.X);
-						rangeTopLeft.Y = Math.Min(rangeTopLeft.Y, outerPoint.Y);
-						rangeBottomRight.X = Math.Max(rangeBottomRight.X, outerPoint.X);
-						rangeBottomRight.Y = Math.Max(rangeBottomRight.Y, outerPoint.Y);
+						rangeTopLeft.X = Math.Min(rangeTopLeft.X, Math.Min(outerPoint.X, innerPoint.X));
+						rangeTopLeft.Y = Math.Min(rangeTopLeft.Y, Math.Min(outerPoint.Y, innerPoint.Y));
+						rangeBottomRight.X = Math.Max(rangeBottomRight.X, Math.Max(outerPoint.X, innerPoint.X));
+						rangeBottomRight.Y = Math.Max(rangeBottomRight.Y, Math.Max(outerPoint.Y, innerPoint.Y));
 					}
 				}
 				figure.StartPoint = ((LineSegment)figure.Segments[0]).Point;
