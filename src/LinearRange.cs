@@ -377,8 +377,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
                 Point p1 = scale.GetPoint(this, minimumRangeValue);
                 Point p2 = scale.GetPoint(this, maximumRangeValue);
-                double ratio1 = (minimumRangeValue - actualMinimum) / (actualMaximum - actualMinimum);
-                double ratio2 = (maximumRangeValue - actualMinimum) / (actualMaximum - actualMinimum);
+                double ratio1 = actualMaximum == actualMinimum ? 0 : (minimumRangeValue - actualMinimum) / (actualMaximum - actualMinimum);
+                double ratio2 = actualMaximum == actualMinimum ? 0 : (maximumRangeValue - actualMinimum) / (actualMaximum - actualMinimum);
                 double s1 = startSize + ratio1 * actualSizeRange;
                 double s2 = startSize + ratio2 * actualSizeRange;
 
