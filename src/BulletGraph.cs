@@ -16,7 +16,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             OrientationProperty = DependencyProperty.Register(
                 "Orientation", typeof(Orientation), typeof(BulletGraph),
-                new PropertyMetadata(Orientation.Horizontal, OnTypeChanged));
+                new PropertyMetadata(Orientation.Horizontal, OnOrientationChanged));
             
             ValuePointerProperty = DependencyProperty.Register(
                 "ValuePointer", typeof(ILinearPointer), typeof(BulletGraph),
@@ -41,7 +41,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             get { return (Orientation)GetValue(OrientationProperty); }
             set { SetValue(OrientationProperty, value); }
         }
-        static void OnTypeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        static void OnOrientationChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             ((BulletGraph)o).OnOrientationChanged(
                 (Orientation)e.OldValue, (Orientation)e.NewValue);
@@ -180,13 +180,12 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             LinearScale scale = this.Scale;
             if (scale != null)
             {
-                foreach (var pointers in new[] { new[] { ValuePointer, TargetPointer } })
-                    foreach (FrameworkElement pointer in pointers)
-                    {
-                        double stepSize = scale.GetStepSize(pointer, minimum, maximum, 1.0);
-                        if (stepSize != 0)
-                            return stepSize;
-                    }
+                foreach (FrameworkElement pointer in new[] { ValuePointer, TargetPointer })
+                {
+                    double stepSize = scale.GetStepSize(pointer, minimum, maximum, 1.0);
+                    if (stepSize != 0)
+                        return stepSize;
+                }
             }
             return base.GetDefaultStepSize(minimum, maximum);
         }

@@ -29,9 +29,9 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             "Orientation",
             typeof(Orientation),
             typeof(LinearGauge),
-            new PropertyMetadata(Orientation.Horizontal, OnTypeChanged));
+            new PropertyMetadata(Orientation.Horizontal, OnOrientationChanged));
 
-        private static void OnTypeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+        private static void OnOrientationChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             LinearGauge g = (LinearGauge)o;
             g.OnOrientationChanged((Orientation)e.OldValue, (Orientation)e.NewValue);
@@ -339,9 +339,9 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
         void BindAnnotations(LinearAnnotationCollection annotations)
         {
-            foreach (LinearAnnotationGroup tickmarkGroup in annotations)
+            foreach (LinearAnnotationGroup annotationGroup in annotations)
             {
-                BindAnnotationGroup(tickmarkGroup);
+                BindAnnotationGroup(annotationGroup);
             }
         }
 

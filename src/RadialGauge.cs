@@ -414,16 +414,16 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// <returns>The default step size.</returns>
         protected override double GetDefaultStepSize(double minimum, double maximum)
         {
-            RadialScale s = Scale;
+            RadialScale scale = Scale;
             RadialPointerCollection pointers = Pointers;
-            if (s != null && pointers != null)
+            if (scale != null && pointers != null)
             {
                 foreach (var pointer in pointers)
                 {
-                    double step = s.GetStepSize(pointer, minimum, maximum, 1);
-                    if (step != 0)
+                    double stepSize = scale.GetStepSize(pointer, minimum, maximum, 1);
+                    if (stepSize != 0)
                     {
-                        return step;
+                        return stepSize;
                     }
                 }
             }

@@ -42,8 +42,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         {
             if (newValue != null)
             {
-                newValue.CreateBinding(ComponentArt.Win.DataVisualization.Gauges.Scale.MinimumProperty, this, "ActualMinimum", BindingMode.OneWay);
-                newValue.CreateBinding(ComponentArt.Win.DataVisualization.Gauges.Scale.MaximumProperty, this, "ActualMaximum", BindingMode.OneWay);
+                newValue.CreateBinding(RadialScale.MinimumProperty, this, "ActualMinimum", BindingMode.OneWay);
+                newValue.CreateBinding(RadialScale.MaximumProperty, this, "ActualMaximum", BindingMode.OneWay);
             }
         }
 
@@ -63,8 +63,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             if (scale != null)
             {
                 // Bind minimum and maximum of scale to gauge
-                scale.CreateBinding(ComponentArt.Win.DataVisualization.Gauges.Scale.MinimumProperty, this, "ActualMinimum", BindingMode.OneWay);
-                scale.CreateBinding(ComponentArt.Win.DataVisualization.Gauges.Scale.MaximumProperty, this, "ActualMaximum", BindingMode.OneWay);
+                scale.CreateBinding(RadialScale.MinimumProperty, this, "ActualMinimum", BindingMode.OneWay);
+                scale.CreateBinding(RadialScale.MaximumProperty, this, "ActualMaximum", BindingMode.OneWay);
             }
         }
     }
