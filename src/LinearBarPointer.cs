@@ -132,11 +132,11 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             base.UpdateVisual();
 
             double value = scale.GetBoundedValue(ActualValue);
-            System.Windows.Point point = scale.GetPoint(this, value);
-            System.Windows.Point scaleStartPoint = scale.GetPoint(this, scale.Minimum);
+            Point point = scale.GetPoint(this, value);
+            Point scaleStartPoint = scale.GetPoint(this, scale.Minimum);
             double actualSize = ActualSize;
             double actualOffset = ActualOffset;
-            bool horizontal = scale.Orientation == System.Windows.Controls.Orientation.Horizontal;
+            bool horizontal = scale.Orientation == Orientation.Horizontal;
             bool reversed = scale.IsReversed;
 
             bar.Width = horizontal ? System.Math.Abs(scaleStartPoint.X - point.X) : actualSize;

@@ -228,29 +228,29 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 pointerContainer.Children.Add(marker);
             }
 
-            bool isVertical = scale.Orientation == Orientation.Horizontal;
+            bool horizontal = scale.Orientation == Orientation.Horizontal;
             double offset = ActualOffset;
 
             double value = scale.GetBoundedValue(ActualValue);
-            Point pt = scale.GetPoint(this, value);
+            Point point = scale.GetPoint(this, value);
             Point center = new Point(marker.ActualWidth / 2.0, marker.ActualHeight / 2.0);
             double actualSize = ActualSize;
 
-            double s = actualSize / Math.Max(1.0, center.X * 2.0);
+            double stretchFactor = actualSize / Math.Max(1.0, center.X * 2.0);
             PointerStretch stretch = Stretch;
             ScaleTransform scaleTransform = new ScaleTransform()
             {
                 CenterX = center.X,
                 CenterY = center.Y,
-                ScaleX = (stretch != PointerStretch.None) ? s : 1,
-                ScaleY = (stretch == PointerStretch.Uniform) ? s : 1
+                ScaleX = (stretch != PointerStretch.None) ? stretchFactor : 1,
+                ScaleY = (stretch == PointerStretch.Uniform) ? stretchFactor : 1
             };
 
             RotateTransform rotateTransform = new RotateTransform()
             {
                 CenterX = center.X,
                 CenterY = center.Y,
-                Angle = isVertical ? 90 : 0
+                Angle = horizontal ? 90 : 0
             };
 
             switch (Alignment)
@@ -267,8 +267,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             
             TranslateTransform translateTransform = new TranslateTransform()
             {
-                X = -1.0 * center.X + (!isVertical ? offset : 0),
-                Y = -1.0 * center.Y + (isVertical ? offset : 0)
+                X = -1.0 * center.X + (!horizontal ? offset : 0),
+                Y = -1.0 * center.Y + (horizontal ? offset : 0)
             };
 
             TransformGroup transformGroup = new TransformGroup();
@@ -278,8 +278,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
             marker.RenderTransform = transformGroup;
 
-            marker.SetValue(Canvas.LeftProperty, pt.X);
-            marker.SetValue(Canvas.TopProperty, pt.Y);
+            marker.SetValue(Canvas.LeftProperty, point.X);
+            marker.SetValue(Canvas.TopProperty, point.Y);
         }
 
         #endregion

@@ -85,11 +85,9 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                         if (oldMaximum != oldMinimum)
                         {
                             double currentActualValue = ActualValue;
-                            double newActualMinimum = min;
-                            double newActualMaximum = max;
 
                             double ratio = (currentActualValue - oldMinimum) / (oldMaximum - oldMinimum);
-                            double newActualValue = newActualMinimum + (newActualMaximum - newActualMinimum) * ratio;
+                            double newActualValue = min + (max - min) * ratio;
 
                             SetActualValue(newActualValue, Value);
                         }
@@ -173,9 +171,9 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// Returns a System.Windows.Media.Brush that represents the 
         /// color to use when rendering the pointer.
         /// </summary>
-        protected override System.Windows.Media.Brush GetPointerBrush()
+        protected override Brush GetPointerBrush()
         {
-            System.Windows.Media.Brush brush = PointerBrush;
+            Brush brush = PointerBrush;
 
             if (brush != null)
             {
@@ -188,12 +186,12 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
             if (scale == null || colorStops == null || colorStops.Count == 0)
             {
-                return new SolidColorBrush(System.Windows.Media.Colors.Transparent);
+                return new SolidColorBrush(Colors.Transparent);
             }
 
             return new SolidColorBrush
             {
-                Color = colorStops.GetColor(((colorStops.MappingMode == ColorStopMappingMode.Relative) ? scale.GetValueRatio(value) : value))
+                Color = colorStops.GetColor((colorStops.MappingMode == ColorStopMappingMode.Relative) ? scale.GetValueRatio(value) : value)
             };
         }
 

@@ -61,7 +61,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
         private static void OnSizeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
-            LinearProgressBarPointer pointer = ((LinearProgressBarPointer)o);
+            LinearProgressBarPointer pointer = (LinearProgressBarPointer)o;
             pointer.OnSizeChanged((double)e.OldValue, (double)e.NewValue);
         }
 

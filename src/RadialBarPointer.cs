@@ -17,7 +17,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// <summary>
         /// Identifies the <see cref="Size"/> dependency property.
         /// </summary>
-        public static readonly DependencyProperty SizeProperty = DependencyProperty.Register("Size", typeof(double), typeof(RadialBarPointer), new PropertyMetadata((double)0, OnSizeChanged));
+        public static readonly DependencyProperty SizeProperty = DependencyProperty.Register("Size", typeof(double), typeof(RadialBarPointer), new PropertyMetadata(0.0, OnSizeChanged));
 
         /// <summary>
         /// Identifies the <see cref="Alignment"/> dependency property.
@@ -133,9 +133,9 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             bar = new System.Windows.Shapes.Path();
             bar.DataContext = Context;
             bar.SetBinding(System.Windows.Shapes.Shape.FillProperty, brushBinding);
-            Canvas p = new Canvas();
-            p.Children.Add(bar);
-            layoutRoot.Children.Add(p);
+            Canvas barContainer = new Canvas();
+            barContainer.Children.Add(bar);
+            layoutRoot.Children.Add(barContainer);
             templateApplied = true;
             UpdateVisual();
         }
@@ -145,21 +145,21 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// </summary>
         protected override void UpdateVisual()
         {
-            RadialScale s = Scale;
-            if (!templateApplied || s == null)
+            RadialScale scale = Scale;
+            if (!templateApplied || scale == null)
             {
                 return;
             }
             base.UpdateVisual();
-            double value = s.GetBoundedValue(this.ActualValue);
-            double start = RadialExtensions.ToRadians(s.GetAngle(s.Minimum));
-            double angle = RadialExtensions.ToRadians(s.GetAngle(value));
+            double value = scale.GetBoundedValue(this.ActualValue);
+            double start = RadialExtensions.ToRadians(scale.GetAngle(scale.Minimum));
+            double angle = RadialExtensions.ToRadians(scale.GetAngle(value));
             bool isLargeArc = Math.Abs(angle - start) > Math.PI;
-            double outer = Math.Max(0, s.GetActualRadius(this) + ActualOffset + ActualSize * (Alignment == RadialPointerAlignment.Outside ? 1 : Alignment == RadialPointerAlignment.Center ? 0.5 : 0));
+            double outer = Math.Max(0, scale.GetActualRadius(this) + ActualOffset + ActualSize * (Alignment == RadialPointerAlignment.Outside ? 1 : Alignment == RadialPointerAlignment.Center ? 0.5 : 0));
             double inner = Math.Max(0, outer - ActualSize);
-            SweepDirection outerSweepDirection = s.SweepDirection;
+            SweepDirection outerSweepDirection = scale.SweepDirection;
             SweepDirection innerSweepDirection = outerSweepDirection == SweepDirection.Clockwise ? SweepDirection.Counterclockwise : SweepDirection.Clockwise;
-            Point center = s.GetActualCenterPoint(this);
+            Point center = scale.GetActualCenterPoint(this);
 
             Point outerStart = new Point
             {

@@ -124,10 +124,10 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             {
                 if (marker == null)
                 {
-                    DataTemplate dt = this.PointerTemplate;
-                    if (dt != null)
+                    DataTemplate template = this.PointerTemplate;
+                    if (template != null)
                     {
-                        marker = dt.LoadContent() as FrameworkElement;
+                        marker = template.LoadContent() as FrameworkElement;
                     }
                     if (marker != null)
                     {
@@ -168,22 +168,22 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// </summary>
         protected override void UpdateVisual()
         {
-            RadialScale s = Scale;
-            FrameworkElement thumb = Marker;
-            if (!templateApplied || s == null || thumb == null)
+            RadialScale scale = Scale;
+            FrameworkElement marker = Marker;
+            if (!templateApplied || scale == null || marker == null)
             {
                 return;
             }
             base.UpdateVisual();
             if (pointerContainer.Children.Count == 0)
             {
-                pointerContainer.Children.Add(thumb);
+                pointerContainer.Children.Add(marker);
             }
-            Point offsetToCenter = new Point(thumb.ActualWidth / 2, thumb.ActualHeight / 2);
-            double value = s.GetBoundedValue(this.ActualValue);
-            double angle = RadialExtensions.ToRadians(s.GetAngle(value));
-            double distanceFromCenter = s.GetActualRadius(this) + ActualOffset - offsetToCenter.X;
-            Point center = s.GetActualCenterPoint(this);
+            Point offsetToCenter = new Point(marker.ActualWidth / 2, marker.ActualHeight / 2);
+            double value = scale.GetBoundedValue(this.ActualValue);
+            double angle = RadialExtensions.ToRadians(scale.GetAngle(value));
+            double distanceFromCenter = scale.GetActualRadius(this) + ActualOffset - offsetToCenter.X;
+            Point center = scale.GetActualCenterPoint(this);
             Point location = new Point
             {
                 X = center.X + distanceFromCenter * Math.Cos(angle),
@@ -198,9 +198,9 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             TransformGroup transform = new TransformGroup();
             transform.Children.Add(rotate);
             transform.Children.Add(offset);
-            thumb.RenderTransform = transform;
-            thumb.SetValue(Canvas.LeftProperty, location.X);
-            thumb.SetValue(Canvas.TopProperty, location.Y);
+            marker.RenderTransform = transform;
+            marker.SetValue(Canvas.LeftProperty, location.X);
+            marker.SetValue(Canvas.TopProperty, location.Y);
         }
 
         #endregion

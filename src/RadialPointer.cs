@@ -67,10 +67,10 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                     {
                         if (oldMaximum != oldMinimum)
                         {
-                            double oldMidValue = ActualValue;
-                            double ratio = (oldMidValue - oldMinimum) / (oldMaximum - oldMinimum);
-                            double newMidValue = newMinimum + (newMaximum - newMinimum) * ratio;
-                            SetActualValue(newMidValue, Value);
+                            double currentActualValue = ActualValue;
+                            double ratio = (currentActualValue - oldMinimum) / (oldMaximum - oldMinimum);
+                            double newActualValue = newMinimum + (newMaximum - newMinimum) * ratio;
+                            SetActualValue(newActualValue, Value);
                         }
                     }
                 }
