@@ -299,12 +299,12 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 return;
             }
 
-            bool render = colorStops.Transition == ColorStopTransition.Gradient && colorStops.Count > 1;
+            bool isContinuousGradient = colorStops.Transition == ColorStopTransition.Gradient && colorStops.Count > 1;
 
             ColorStop[] sortedStops;
             int count;
 
-            if (render)
+            if (isContinuousGradient)
             {
                 sortedStops = new ColorStop[0];
                 count = 1;
@@ -333,12 +333,12 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             double actualSizeRange = endSize - startSize;
             double offset = ActualOffset;
 
-            for (int index = 0; index < (int)count; index++)
+            for (int index = 0; index < count; index++)
             {
-                Brush color = null;
+                Brush brush = null;
                 double minimumRangeValue, maximumRangeValue;
 
-                if (render)
+                if (isContinuousGradient)
                 {
                     minimumRangeValue = actualMinimum;
                     maximumRangeValue = actualMaximum;
@@ -347,7 +347,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 {
                     ColorStop stop = sortedStops[index];
 
-                    color = new SolidColorBrush(colorStops.GetColor(stop.Offset));
+                    brush = new SolidColorBrush(colorStops.GetColor(stop.Offset));
 
                     if (colorStops.MappingMode == ColorStopMappingMode.Absolute)
                     {
@@ -363,7 +363,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                     }
                 }
 
-                double spacing = render ? 0 : ActualSpacing;
+                double spacing = isContinuousGradient ? 0 : ActualSpacing;
                 double scaleLength = scale.GetActualLength(this);
 
                 if (spacing > 0 && index > 0)
@@ -385,47 +385,47 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 PathFigure figure = new PathFigure();
                 PathSegmentCollection segments = figure.Segments;
 
-                double thicknessOffset = offset;
-                double fixthicknessOffset2 = offset;
+                double thicknessOffset1 = offset;
+                double thicknessOffset2 = offset;
                 switch (alignment)
                 {
                     case LinearRangeAlignment.TopOrLeft:
-                        thicknessOffset += -1 * s1;
-                        fixthicknessOffset2 += -1 * s2;
+                        thicknessOffset1 += -1 * s1;
+                        thicknessOffset2 += -1 * s2;
                         break;
 
                     case LinearRangeAlignment.Center:
-                        thicknessOffset += -.5 * s1;
-                        fixthicknessOffset2 += -.5 * s2;
+                        thicknessOffset1 += -.5 * s1;
+                        thicknessOffset2 += -.5 * s2;
                         break;
                 }
 
                 if (scale.Orientation == Orientation.Horizontal)
                 {
-                    segments.Add(new LineSegment() { Point = new Point((int)p1.X, p1.Y + thicknessOffset) });
-                    segments.Add(new LineSegment() { Point = new Point((int)p1.X, p1.Y + thicknessOffset + s1) });
-                    segments.Add(new LineSegment() { Point = new Point((int)p2.X, p2.Y + fixthicknessOffset2 + s2) });
-                    segments.Add(new LineSegment() { Point = new Point((int)p2.X, p2.Y + fixthicknessOffset2) });
+                    segments.Add(new LineSegment() { Point = new Point((int)p1.X, p1.Y + thicknessOffset1) });
+                    segments.Add(new LineSegment() { Point = new Point((int)p1.X, p1.Y + thicknessOffset1 + s1) });
+                    segments.Add(new LineSegment() { Point = new Point((int)p2.X, p2.Y + thicknessOffset2 + s2) });
+                    segments.Add(new LineSegment() { Point = new Point((int)p2.X, p2.Y + thicknessOffset2) });
                 }
                 else
                 {
-                    segments.Add(new LineSegment() { Point = new Point(p1.X + thicknessOffset, (int)p1.Y) });
-                    segments.Add(new LineSegment() { Point = new Point(p1.X + thicknessOffset + s1, (int)p1.Y) });
-                    segments.Add(new LineSegment() { Point = new Point(p2.X + fixthicknessOffset2 + s2, (int)p2.Y) });
-                    segments.Add(new LineSegment() { Point = new Point(p2.X + fixthicknessOffset2, (int)p2.Y) });
+                    segments.Add(new LineSegment() { Point = new Point(p1.X + thicknessOffset1, (int)p1.Y) });
+                    segments.Add(new LineSegment() { Point = new Point(p1.X + thicknessOffset1 + s1, (int)p1.Y) });
+                    segments.Add(new LineSegment() { Point = new Point(p2.X + thicknessOffset2 + s2, (int)p2.Y) });
+                    segments.Add(new LineSegment() { Point = new Point(p2.X + thicknessOffset2, (int)p2.Y) });
                 }
 
                 figure.StartPoint = (segments[3] as LineSegment).Point;
 
                 // Add child
                 {
-                    if (render)
+                    if (isContinuousGradient)
                     {
                         LinearGradientBrush gradientBrush = new LinearGradientBrush();
                         gradientBrush.StartPoint = new Point(reversed && horizontal ? 1 : 0, reversed || horizontal ? 0 : 1);
                         gradientBrush.EndPoint = new Point(!reversed && horizontal ? 1 : 0, !reversed || horizontal ? 0 : 1);
                         gradientBrush.GradientStops = colorStops.MappingMode == ColorStopMappingMode.Absolute ? colorStops.ToGradientStopCollection(actualMinimum, actualMaximum) : colorStops.ToGradientStopCollection();
-                        color = gradientBrush;
+                        brush = gradientBrush;
                     }
 
                     {
@@ -435,7 +435,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                         {
                             Path path = GetOrCreateRangeSegment(index);
                             path.Data = geometry;
-                            path.Fill = color;
+                            path.Fill = brush;
                         }
                     }
                 }

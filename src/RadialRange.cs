@@ -364,7 +364,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 				for (int j = 0; j < points; j++)
 				{
 					// Determine the offset for this particular arc as a ratio of the total sweep.
-					double ratio = (double)j / (double)(points - 1);
+					double ratio = (double)j / (points - 1);
 
 					// Determine the unmodified angle of the arc, its width, and its center offset.
 					double angle = startAngle + ((endAngle - startAngle) * ratio);
@@ -620,7 +620,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 				{
 					int index = Math.Min(pixelBits.Length, i * scanline + j * 4);
 					x = j + originX;
-					y = originY - (double)i;
+					y = originY - i;
 					hypotenuse = Math.Sqrt(x * x + y * y);
 
 					a = 0;
