@@ -223,11 +223,11 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             }
         }
 
-        System.Windows.Media.Brush GetForeground(double value)
+        Brush GetForeground(double value)
         {
             ColorStopCollection colorStops = ColorStops;
 
-            if (Foreground is SolidColorBrush && ((SolidColorBrush)Foreground).Color == System.Windows.Media.Colors.Transparent && colorStops != null && colorStops.Count > 0)
+            if (Foreground is SolidColorBrush && ((SolidColorBrush)Foreground).Color == Colors.Transparent && colorStops != null && colorStops.Count > 0)
             {
                 return new SolidColorBrush(colorStops.GetColor(colorStops.MappingMode == ColorStopMappingMode.Relative ? Scale.GetValueRatio(value) : value));
             }
@@ -239,7 +239,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
         #region Private members
 
-        private void PlotAnnotation(System.Windows.FrameworkElement annotation)
+        private void PlotAnnotation(FrameworkElement annotation)
         {
             if (annotation.DataContext == EmptyDataContext)
             {
@@ -252,7 +252,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             AnnotationContext context = (AnnotationContext)annotation.DataContext;
 
             double bounded = scale.GetBoundedValue(context.Value);
-            System.Windows.Point newPosition = scale.GetPoint(this, bounded);
+            Point newPosition = scale.GetPoint(this, bounded);
 
             // Get the pivot in annotation to rotate it.
             Point pivot = FrameworkElementExtensions.GetPivot(annotation);

@@ -168,7 +168,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 
             bool isReversed = scale.IsReversed;
             bool isHorizontal = scale.Orientation == Orientation.Horizontal;
-            int sign = (isReversed && isHorizontal != false || !isReversed && !isHorizontal) ? -1 : 1;
+            int sign = (isReversed && isHorizontal || !isReversed && !isHorizontal) ? -1 : 1;
 
             double fudgeFactor = ((size == 0) ? 1.0E-7 : (1.0/size)) * (scale.Maximum - scale.Minimum);
 
@@ -245,7 +245,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             Point pivot = tickmark.GetPivot();
             Point position = scale.GetPoint(this, value);
             TickMarkStretch stretch = Stretch;
-            double multi = size / Math.Max(1D, pivot.X * 2);
+            double sizeMultiplier = size / Math.Max(1D, pivot.X * 2);
 
             bool isHorizontal = scale.Orientation == Orientation.Horizontal;
 
@@ -253,8 +253,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             {
                 CenterX = pivot.X,
                 CenterY = pivot.Y,
-                ScaleX = (stretch != TickMarkStretch.None) ? multi : 1,
-                ScaleY = stretch == TickMarkStretch.Uniform ? multi : 1
+                ScaleX = (stretch != TickMarkStretch.None) ? sizeMultiplier : 1,
+                ScaleY = stretch == TickMarkStretch.Uniform ? sizeMultiplier : 1
             };
 
             var rotateTransform = new RotateTransform

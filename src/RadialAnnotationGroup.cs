@@ -186,25 +186,25 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 return;
             }
 
-            var s = Scale;
-            var ctx = (AnnotationContext)annotation.DataContext;
+            var scale = Scale;
+            var context = (AnnotationContext)annotation.DataContext;
 
-            double vc = s.GetBoundedValue(ctx.Value);
-            double theta = (s.GetAngle(vc)).ToRadians();
-            double length = s.GetActualRadius(this) + this.ActualOffset;
-            Point v = s.GetActualCenterPoint(this);
+            double bounded = scale.GetBoundedValue(context.Value);
+            double theta = (scale.GetAngle(bounded)).ToRadians();
+            double length = scale.GetActualRadius(this) + this.ActualOffset;
+            Point center = scale.GetActualCenterPoint(this);
 
             Point position = new Point(
-                    v.X + (length * Math.Cos(theta)),
-                    v.Y - (length * Math.Sin(theta)));
+                    center.X + (length * Math.Cos(theta)),
+                    center.Y - (length * Math.Sin(theta)));
 
             Point pivot = annotation.GetPivot();
 
             var rotateTransform = new RotateTransform { CenterX = pivot.X, CenterY = pivot.Y };
             var positioner = new TranslateTransform { X = -1 * pivot.X, Y = -1 * pivot.Y };
-            var extrastion = new TranslateTransform();
-            double tdegrees = theta.ToDegrees(true);
-            while (tdegrees < 0) tdegrees += 360;
+            var alignmentTransform = new TranslateTransform();
+            double degrees = theta.ToDegrees(true);
+            while (degrees < 0) degrees += 360;
             double offsetPivot = 0D;
 
             Size size = Size.Empty;
@@ -218,7 +218,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                     {
                         offsetPivot = pivot.X;
                         rotateTransform.Angle = ((-1) * theta.ToDegrees()) % 360;
-                        if (tdegrees > 90 && tdegrees < 270)
+                        if (degrees > 90 && degrees < 270)
                         {
                             rotateTransform.Angle += Math.Sign(rotateTransform.Angle) * -180;
                         }
@@ -240,8 +240,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                     }
                     else
                     {
-                        extrastion.X = -1 * offsetPivot * Math.Cos(theta);
-                        extrastion.Y = (offsetPivot) * Math.Sin(theta);
+                        alignmentTransform.X = -1 * offsetPivot * Math.Cos(theta);
+                        alignmentTransform.Y = (offsetPivot) * Math.Sin(theta);
                     }
                     break;
                 case RadialAnnotationAlignment.Outside:
@@ -252,8 +252,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                     }
                     else
                     {
-                        extrastion.X = offsetPivot * Math.Cos(theta);
-                        extrastion.Y = (-1) * offsetPivot * Math.Sin(theta);
+                        alignmentTransform.X = offsetPivot * Math.Cos(theta);
+                        alignmentTransform.Y = (-1) * offsetPivot * Math.Sin(theta);
                     }
                     break;
             }
@@ -261,7 +261,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             var transform = new TransformGroup();
             transform.Children.Add(rotateTransform);
             transform.Children.Add(positioner);
-            transform.Children.Add(extrastion);
+            transform.Children.Add(alignmentTransform);
 
             annotation.RenderTransform = transform;
             annotation.SetValue(Canvas.LeftProperty, position.X);

@@ -137,7 +137,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             double maxOffset = (radius == 0d ? 1e-7 :
                 1d / (Math.Abs(scale.RotationAngle.ToRadians(true)) * radius)) * (scale.Maximum - scale.Minimum);
 
-            int majori = 0, minori = 0;
+            int majorCounter = 0, minorCounter = 0;
             double previousValue = double.NaN;
             foreach (double value in scaleSteps)
             {
@@ -145,18 +145,18 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 var values = new double[] { value };
                 if (stops != null && stops.Transition == ColorStopTransition.Solid && spacing != 0d)
                 {
-                    Color mina, maxa;
+                    Color leftSample, rightSample;
                     if (stops.MappingMode == ColorStopMappingMode.Absolute)
                     {
-                        mina = stops.GetColor(value - maxOffset * offsetDirection);
-                        maxa = stops.GetColor(value + maxOffset * offsetDirection);
+                        leftSample = stops.GetColor(value - maxOffset * offsetDirection);
+                        rightSample = stops.GetColor(value + maxOffset * offsetDirection);
                     }
                     else
                     {
-                        mina = stops.GetColor(scale.GetValueRatio(value - maxOffset * offsetDirection));
-                        maxa = stops.GetColor(scale.GetValueRatio(value + maxOffset * offsetDirection));
+                        leftSample = stops.GetColor(scale.GetValueRatio(value - maxOffset * offsetDirection));
+                        rightSample = stops.GetColor(scale.GetValueRatio(value + maxOffset * offsetDirection));
                     }
-                    if (mina != maxa)
+                    if (leftSample != rightSample)
                     {
                         values = new double[] { value - maxOffset * offsetDirection, value + maxOffset * offsetDirection };
                     }
@@ -165,7 +165,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 // Create and position major tickmarks
                 for (int i = 0; i < values.Length; i++)
                 {
-                    var tickmark = GetOrCreateMajorTickMark(majori++);
+                    var tickmark = GetOrCreateMajorTickMark(majorCounter++);
                     tickmark.DataContext = new TickMarkContext()
                     {
                         Value = value,
@@ -187,7 +187,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                     while (minorTick < value - minorStep / 2)
                     {
                         // Position minor tickmarks
-                        var tickmark = GetOrCreateMinorTickMark(minori++);
+                        var tickmark = GetOrCreateMinorTickMark(minorCounter++);
                         tickmark.DataContext = new TickMarkContext()
                         {
                             Value = minorTick,
@@ -202,8 +202,8 @@ namespace ComponentArt.Win.DataVisualization.Gauges
                 previousValue = value;
             }
 
-            TrimMajorTickMarks(majori);
-            TrimMinorTickMarks(minori);
+            TrimMajorTickMarks(majorCounter);
+            TrimMinorTickMarks(minorCounter);
         }
 
         void PlotTickMark(double value, double[] values, int i, FrameworkElement tickmark, bool isMajor)
@@ -304,9 +304,9 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             var stops = ColorStops;
             if (stops != null && stops.Count > 0)
             {
-                var c = stops.GetColor(stops.MappingMode == ColorStopMappingMode.Absolute ? value : Scale.GetValueRatio(value));
-                c.A = (byte)(c.A * 0.66);//Opacity
-                return new SolidColorBrush(c);
+                var color = stops.GetColor(stops.MappingMode == ColorStopMappingMode.Absolute ? value : Scale.GetValueRatio(value));
+                color.A = (byte)(color.A * 0.66);//Opacity
+                return new SolidColorBrush(color);
             }
             return this.Background;
         }
