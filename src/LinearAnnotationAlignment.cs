@@ -1,7 +1,7 @@
 namespace ComponentArt.Win.DataVisualization.Gauges
 {
     /// <summary>
-    /// Represents the <see cref="LinearAnnotation"/> alignment.
+    /// Represents the <see cref="LinearAnnotationGroup"/> alignment.
     /// </summary>
     public enum LinearAnnotationAlignment
     {

@@ -8,7 +8,7 @@ using System.Windows.Shapes;
 namespace ComponentArt.Win.DataVisualization.Gauges
 {
     /// <summary>
-    /// A pointer on a LinearRadialGauge's LinearScale that displays as a
+    /// A pointer on a LinearGauge's LinearScale that displays as a
     /// progress bar.
     /// </summary>
     [TemplatePart(Name = "LayoutRoot", Type = typeof(Grid))]
@@ -41,14 +41,14 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// mapping.
         /// </summary>
         /// <remarks>
-        /// This property is used with Scale's MappingMode to support two types
-        /// of progress sizes: actual and ratio-based.
+        /// This property is used with the MappingMode to support two types
+        /// of progress sizes: absolute and relative to the scale.
         /// 
-        /// In Actual mode, Size is the actual height or width (in device-
+        /// In Absolute mode, Size is the actual height or width (in device-
         /// independent pixels).
         /// 
-        /// In Ratio mode, Size is ratio of the height or width of the scale
-        /// (Scale.Size) this Range animates over. For example, a Size of 0.5
+        /// In RelativeToScale mode, Size is ratio of the height or width of the scale
+        /// (Scale.Size) this pointer moves along. For example, a Size of 0.5
         /// indicates 50% of the scale's height or width.
         /// 
         /// To get the actual size of a progress bar, use the ActualSize property.

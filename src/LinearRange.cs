@@ -106,7 +106,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// with respect to the Minimum and Scale.Minimum property values.
         /// 
         /// If Minimum is NaN, ActualMinimum will be Scale.Minimum.
-        /// If Minimum is valid, ActaulMinimum equals Minimum.
+        /// If Minimum is valid, ActualMinimum equals Minimum.
         /// </summary>
         /// <remarks>
         /// Read-only.
@@ -134,7 +134,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// with respect to the Maximum and Scale.Maximum property values.
         /// 
         /// If Maximum is NaN, ActualMaximum will be Scale.Maximum.
-        /// If Maximum is valid, ActaulMaximum equals Maximum.
+        /// If Maximum is valid, ActualMaximum equals Maximum.
         /// </summary>
         /// <remarks>
         /// Read-only.
@@ -240,10 +240,6 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// <summary>
         /// Gets the actual spacing between each range size along the Scale.
         /// </summary>
-        /// <remarks>
-        /// To get the actual spacing between each color in a range, see
-        /// ColorStops.ActualSpacing.
-        /// </remarks>
         public double ActualSpacing
         {
             get

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace ComponentArt.Win.DataVisualization.Gauges
 {
     /// <summary>
-    /// A Scale that displays graphically on a LinearRadialGauge in a linear
+    /// A Scale that displays graphically on a LinearGauge in a linear
     /// orientation.
     /// </summary>
     public class LinearScale : Scale
@@ -54,19 +54,12 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         }
 
         /// <summary>
-        /// Gets or sets an optionally-used property for coordinating the
-        /// LinearRadialGauge.Scale and Ranges when the MappingMode is Actual.
+        /// Gets or sets the width and height of the LinearScale: ratios of the
+        /// width and height of the element that is laid out, or a size in
+        /// device-independent units when the MappingMode is Absolute.
         /// 
-        /// This property will be ignored in Ratio MappingMode as coordination
-        /// relies on all measures of Range's just being a ratio of the size of
-        /// the LinearScale.
-        /// 
-        /// It's important to note, this property is only necessary if you need
-        /// better synchronization between the scale and ranges. If no
-        /// synchronization is required, simple set the BrushPointers to a
-        /// mapping mode of Ratio and child Range's to the same mode. For
-        /// example, a LinearColorGauge will automatically use the mapping mode
-        /// from the LinearRadialGauge.
+        /// The pointers, ranges, tick marks and annotations whose mapping mode
+        /// is RelativeToScale take their measures as ratios of this size.
         /// </summary>
         public Size Size
         {
@@ -123,7 +116,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// </returns>
         public Size GetActualSize(FrameworkElement relativeTo)
         {
-            // Precondition checks/// 
+            // Precondition checks
             if (relativeTo == null) throw new ArgumentNullException("relativeTo");
 
             Size scaleSize = Size;
@@ -150,7 +143,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// </returns>
         public double GetActualLength(FrameworkElement relativeTo)
         {
-            // Precondition checks/// 
+            // Precondition checks
             if (relativeTo == null) throw new ArgumentNullException("relativeTo");
 
             Size scaleSize = GetActualSize(relativeTo);
@@ -177,7 +170,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
         /// </returns>
         public double GetActualHeight(FrameworkElement relativeTo)
         {
-            // Precondition checks/// 
+            // Precondition checks
             if (relativeTo == null) throw new ArgumentNullException("relativeTo");
 
             Size scaleSize = GetActualSize(relativeTo);
@@ -221,11 +214,11 @@ namespace ComponentArt.Win.DataVisualization.Gauges
             bool horizontal = Orientation == Orientation.Horizontal;
             bool reversed = IsReversed;
 
-            double boundedValue = GetValueRatio(value);
+            double ratio = GetValueRatio(value);
 
-            double sign = reversed && horizontal != false
+            double sign = reversed && horizontal
                 || !reversed && !horizontal ? -1 : 1;
-            double shift = sign * length * (boundedValue - .5);
+            double shift = sign * length * (ratio - .5);
 
             return new Point()
             {

@@ -1,7 +1,7 @@
 namespace ComponentArt.Win.DataVisualization.Gauges
 {
     /// <summary>
-    /// Represents the <see cref="LinearTickMark"/> alignment.
+    /// Represents the <see cref="LinearTickMarkGroup"/> alignment.
     /// </summary>
     public enum LinearTickMarkAlignment
     {

@@ -1,7 +1,7 @@
 namespace ComponentArt.Win.DataVisualization.Gauges
 {
     /// <summary>
-    /// Represents the <see cref="RadialAnnotation"/> alignment.
+    /// Represents the <see cref="RadialAnnotationGroup"/> alignment.
     /// </summary>
     public enum RadialAnnotationAlignment
     {

@@ -5,7 +5,7 @@ using System.Windows.Media;
 namespace ComponentArt.Win.DataVisualization.Gauges
 {
 	/// <summary>
-	/// Represents an abstract Scale using radially mapped values.
+	/// Represents a Scale using radially mapped values.
 	/// </summary>
 	public class RadialScale : Scale
 	{

@@ -1,7 +1,7 @@
 namespace ComponentArt.Win.DataVisualization.Gauges
 {
     /// <summary>
-    /// Represents the <see cref="RadialTickMark"/> alignment.
+    /// Represents the <see cref="RadialTickMarkGroup"/> alignment.
     /// </summary>
     public enum RadialTickMarkAlignment
     {
