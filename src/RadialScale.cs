@@ -175,7 +175,7 @@ namespace ComponentArt.Win.DataVisualization.Gauges
 		/// <param name="relativeTo">The element used to determine the dimensions of the gradient.</param>
 		/// <param name="scaleFactor">The divisor applied to the step count.</param>
 		/// <returns>The number of steps in the gradient.</returns>
-		protected override int GetMaximumStepCount(System.Windows.FrameworkElement relativeTo, double scaleFactor)
+		protected override int GetMaximumStepCount(FrameworkElement relativeTo, double scaleFactor)
 		{
 			return (int)Math.Round(Math.Abs(RadialExtensions.ToRadians(this.RotationAngle, true)) * this.GetActualRadius(relativeTo) / (100 * scaleFactor));
 		}
